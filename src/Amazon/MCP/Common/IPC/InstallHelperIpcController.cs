@@ -1,0 +1,445 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Amazon.MCP.Common.CommandLineParser;
+using Amazon.MCP.Common.Contracts;
+using Amazon.MCP.Common.Messages;
+using Amazon.MCP.Common.Utilities;
+using Curse.Logging;
+using Curse.Tools.IPC;
+using Polly;
+using Serilog.Events;
+
+namespace Amazon.MCP.Common.IPC
+{
+	
+	
+	public class InstallHelperIpcController : IInstallHelperIpcController
+	{
+		
+		public const int WAIT_TIMEOUT_MS = 15000;
+		
+		public const int FORCE_CLOSE_AFTER_MS = 30000;
+		
+		
+		public InstallHelperIpcController(IOSDriver osDriver, IProcessLauncher processLauncher, IMessengerHub hub, IMetricsPlugin metrics)
+		{
+			this._osDriver = osDriver;
+			this._processLauncher = processLauncher;
+			this._hub = hub;
+			this._metrics = metrics;
+		}
+
+		
+		public InstallHelperSession Start(IMessengerHub hub, CancellationToken cancelToken = default(CancellationToken))
+		{
+			InstallHelperSession session = this.StartConnection(null, cancelToken);
+			bool flag = (int)session.StatusAfterLaunch != 0;
+			InstallHelperSession result;
+			if (flag)
+			{
+				result = session;
+			}
+			else
+			{
+				session.ListenLoopThread = new Thread(delegate() {
+					this.ReceiveThreadLoop(session);
+				}) { IsBackground = true, Name = string.Format("InstallHelperIpc_{0}", session.SessionId) };
+				session.ListenLoopThread.Start();
+				result = session;
+			}
+			return result;
+		}
+
+		
+		public void Stop(InstallHelperSession session, bool sendTerminationMessage)
+		{
+			FuelLog.Info("Stopping IPC session", null);
+			bool flag = sendTerminationMessage && session.IsConnected && !session.IsShuttingDown;
+			if (flag)
+			{
+				FuelLog.Info("Requesting termination from IPC", null);
+				SendAndWaitResponse<IpcTerminateAck> response = this.SendAndWaitForNextAsync<IpcTerminateAck>(session, new IpcTerminate(this), TimeSpan.FromSeconds(10.0)).GetAwaiter().GetResult();
+				FuelLog.Info("IPC terminate response result", new
+				{
+					response.Result
+				});
+			}
+			this.StopConnection(session);
+		}
+
+		
+		public void Restart(InstallHelperSession session)
+		{
+			FuelLog.Info("Restarting session", new
+			{
+				PipeId = session?.PipeId,
+				ProcessId = session?.ProcessId,
+				SessionId = session?.SessionId
+			});
+			this.StopConnection(session);
+			this.StartConnection(session, session.CancelTokenBase);
+		}
+
+		
+		private void StopConnection(InstallHelperSession session)
+		{
+			bool isShuttingDown = session.IsShuttingDown;
+			if (isShuttingDown)
+			{
+				FuelLog.Info("Stopping session", new
+				{
+					PipeId = session?.PipeId,
+					ProcessId = session?.ProcessId,
+					SessionId = session?.SessionId
+				});
+				session.IsShuttingDown = true;
+				session.AbortTokenSource.Cancel();
+				bool flag = session.IpcServer != null;
+				if (flag)
+				{
+					session.IpcServer.Dispose();
+				}
+				session.IpcServer = null;
+				bool flag2 = session.ProcessId > 0;
+				if (flag2)
+				{
+					Task.Run(() => this.WatchForTerminationAsync(session));
+				}
+			}
+		}
+
+		
+		private InstallHelperSession StartConnection(InstallHelperSession previousSession = null, CancellationToken cancelToken = default(CancellationToken))
+		{
+			FuelLog.Info("Starting session", new
+			{
+				PipeId = previousSession?.PipeId,
+				ProcessId = previousSession?.ProcessId,
+				SessionId = previousSession?.SessionId
+			});
+			CancellationTokenSource cts = new CancellationTokenSource();
+			InstallHelperSession session = previousSession;
+			bool flag = previousSession == null;
+			if (flag)
+			{
+				session = new InstallHelperSession
+				{
+					Hub = this._hub
+				};
+			}
+			session.CancelTokenBase = cancelToken;
+			session.AbortTokenSource = cts;
+			session.CancelToken = CancellationTokenSource.CreateLinkedTokenSource(cts.Token, cancelToken).Token;
+			lock (session.SendLock)
+			{
+				session.PipeId = string.Format("FuelHelper_{0}", Guid.NewGuid().ToString());
+				session.IpcServer = null;
+				try
+				{
+					session.IpcServer = new BufferedIPC(Curse.Tools.IPC.IPCType.Server, session.PipeId);
+				}
+				catch
+				{
+					this._metrics.AddCounter("InstallHelperIpcController", "IpcInitFailed");
+					FuelLog.Error("Couldn't open server pipe", null);
+					throw;
+				}
+				using (LaunchResult launch = this.LaunchHelperApp(session.PipeId))
+				{
+					session.ProcessId = (launch.Process?.Id ?? -1);
+					session.StatusAfterLaunch = launch.Status;
+					bool flag2 = (int)session.StatusAfterLaunch != 0;
+					if (flag2)
+					{
+						FuelLog.Error("Failed to launch helper app", new
+						{
+							launch.Status
+						});
+						return session;
+					}
+					session.UptimeStopwatch.Start();
+					bool flag3 = !session.IpcServer.Wait(15000);
+					if (flag3)
+					{
+						this._metrics.AddCounter("InstallHelperIpcController", "IpcInitTimeout");
+						throw new Exception("Couldn't connect IPC (timeout)");
+					}
+					session.IsConnected = true;
+				}
+			}
+			FuelLog.Info("Process started", new
+			{
+				session.StatusAfterLaunch,
+				session.ProcessId
+			});
+			return session;
+		}
+
+		
+		public bool Send(InstallHelperSession session, ControllerIpcMessage msg)
+		{
+			bool flag = session.IsTerminationRequested;
+			if (flag)
+			{
+				FuelLog.Warn("Sending messages after termination request", null);
+			}
+			bool isShuttingDown = session.IsShuttingDown;
+			bool result;
+			if (isShuttingDown)
+			{
+				FuelLog.Error("Sending messages during shutdown", null);
+				result = false;
+			}
+			else
+			{
+				bool flag2 = msg is IpcTerminate;
+				if (flag2)
+				{
+					session.IsTerminationRequested = true;
+				}
+				bool toret;
+				lock (session.SendLock)
+				{
+					FuelLog.Info("Sending InstallHelper command", new
+					{
+						Type = msg.GetType()
+					});
+					this.WrapConnectionPolicy<bool>(() => session.IpcServer.Write(msg.GetBytes()), session, out toret);
+				}
+				result = toret;
+			}
+			return result;
+		}
+
+		
+		public async Task<SendAndWaitResponse<THelperMessage>> SendAndWaitForNextAsync<THelperMessage>(InstallHelperSession session, ControllerIpcMessage sendMessage, TimeSpan timeout = default(TimeSpan)) where THelperMessage : InstallHelperIpcMessage
+		{
+			SendAndWaitResponse<THelperMessage> ret = new SendAndWaitResponse<THelperMessage>();
+			Stopwatch sw = new Stopwatch();
+			sw.Start();
+			FuelLog.Info("Sending IPC message", new
+			{
+				Type = sendMessage.GetType()
+			});
+			this.Send(session, sendMessage);
+			FuelLog.Info("Waiting to receive IPC message", new
+			{
+				Type = typeof(THelperMessage)
+			});
+			bool timedOut = false;
+			while (!session.CancelToken.IsCancellationRequested && session.IsConnected && !timedOut)
+			{
+				ret.Message = session.TryTake<THelperMessage>();
+				bool flag = ret.Message != null;
+				if (flag)
+				{
+					break;
+				}
+				await Task.Delay(TimeSpan.FromMilliseconds(100.0));
+				timedOut = (timeout != default(TimeSpan) && timeout.TotalMilliseconds <= (double)sw.ElapsedMilliseconds);
+			}
+			sw.Stop();
+			bool flag2 = ret.Message == null || timedOut;
+			if (flag2)
+			{
+				bool isConnected = session.IsConnected;
+				if (isConnected)
+				{
+					ret.Result = SendAndWaitResponse<THelperMessage>.EResult.Failure_Timeout;
+					this._metrics.AddCounter("InstallHelperIpcController", "IpcMsgTimeout");
+				}
+				else
+				{
+					ret.Result = SendAndWaitResponse<THelperMessage>.EResult.Failure_LostConnection;
+					this._metrics.AddCounter("InstallHelperIpcController", "IpcLostConnection");
+				}
+			}
+			bool flag3 = ret.Result == SendAndWaitResponse<THelperMessage>.EResult.Success;
+			if (flag3)
+			{
+				FuelLog.Info("Response result successful", new
+				{
+					ElapsedSeconds = sw.Elapsed.TotalSeconds,
+					TimedOut = session.CancelToken.IsCancellationRequested
+				});
+			}
+			else
+			{
+				FuelLog.Error("Response result (failure)", new
+				{
+					ret.Result,
+					ElapsedSeconds = sw.Elapsed.TotalSeconds,
+					TimedOut = session.CancelToken.IsCancellationRequested
+				});
+			}
+			return ret;
+		}
+
+		
+		public async Task WatchForTerminationAsync(InstallHelperSession session)
+		{
+			bool flag = session.ProcessId > 0;
+			if (flag)
+			{
+				Stopwatch sw = new Stopwatch();
+				sw.Start();
+				bool exited = false;
+				while (sw.ElapsedMilliseconds < 30000L)
+				{
+					try
+					{
+						bool hasExited = Process.GetProcessById(session.ProcessId).HasExited;
+						if (hasExited)
+						{
+							exited = true;
+							break;
+						}
+					}
+					catch
+					{
+						exited = true;
+						break;
+					}
+					await Task.Delay(100);
+				}
+				bool flag2 = !exited;
+				if (flag2)
+				{
+					FuelLog.Error("Helper process still running after attempted termination", null);
+					this._metrics.AddCounter("InstallHelperIpcController", "ProcessTerminateFailed");
+				}
+				else
+				{
+					session.ProcessId = -1;
+				}
+			}
+		}
+
+		
+		private LaunchResult LaunchHelperApp(string pipeId)
+		{
+			FuelLog.Info("Starting helper process", new
+			{
+				pipeId,
+				this._osDriver.IsDevMode
+			});
+			TwitchInstallHelperArg arg = new TwitchInstallHelperArg
+			{
+				DevMode = this._osDriver.IsDevMode,
+				AppDataLocationOverride = this._osDriver.EnvironmentApplicationData,
+				IpcPipeName = pipeId
+			};
+			return this._processLauncher.LaunchProcess("Twitch Helper App", null, Path.Combine(Assembly.GetExecutingAssembly().Location, this._osDriver.GameInstallHelperPath), arg.Args, false, new int[1], null, ELaunchUAC.RUN_WITH_CURRENT_PRIVS__THIS_ALLOWS_ELEVATION, false, !this._osDriver.IsDevMode);
+		}
+
+		
+		private TRet WrapConnectionPolicy<TRet>(Func<TRet> lambda, InstallHelperSession session, out bool succeeded)
+		{
+			succeeded = true;
+			try
+			{
+				Policy policy = Policy.Handle<IOException>().WaitAndRetry(1, (int i) => TimeSpan.FromSeconds(2.0), delegate(Exception e, TimeSpan ts)
+				{
+					bool flag2 = !session.IsTerminationRequested;
+					if (flag2)
+					{
+						session.IsConnected = false;
+						FuelLog.Error(e, "IPC pipe unexpectedly closed, attempting to relaunch helper exe", null);
+						this._metrics.AddCounter("InstallHelperIpcController", "IpcPipeClosedRecoverable");
+						this.Restart(session);
+						bool flag3 = (int)session.StatusAfterLaunch != 0;
+						if (flag3)
+						{
+							FuelLog.Error("Failed to launch helper app", new
+							{
+								session.StatusAfterLaunch
+							});
+							throw new Exception("Couldn't launch helper app");
+						}
+					}
+				});
+				return policy.Execute<TRet>(lambda);
+			}
+			catch (Exception e2)
+			{
+				bool flag = !session.IsTerminationRequested;
+				if (flag)
+				{
+					FuelLog.Error(e2, "Lost IPC connection", new
+					{
+						session.PipeId,
+						session.UptimeStopwatch.Elapsed.TotalSeconds
+					});
+					session.IsConnected = false;
+				}
+			}
+			succeeded = false;
+			return default(TRet);
+		}
+
+		
+		private void ReceiveThreadLoop(InstallHelperSession session)
+		{
+			Stopwatch sw = new Stopwatch();
+			sw.Start();
+			FuelLog.Info("Entering IPC receive loop", null);
+			bool terminatedConnection;
+			while (!session.CancelToken.IsCancellationRequested && !session.IsShuttingDown)
+			{
+				bool flag = !session.IsConnected;
+				if (flag)
+				{
+					Thread.Sleep(100);
+				}
+				else
+				{
+					byte[] bytes = this.WrapConnectionPolicy<byte[]>(() => session.IpcServer.Read(), session, out terminatedConnection);
+					bool flag2 = !terminatedConnection;
+					if (flag2)
+					{
+						FuelLog.Warn("read not successful, terminating receive loop", null);
+						break;
+					}
+					FuelLog.Info("Received message", new
+					{
+						Length = bytes.Length
+					});
+					try
+					{
+						IpcMessage message = IpcMessage.Decode(this, bytes);
+						FuelLog.Info("Decoded message, publishing", new
+						{
+							Type = message.GetType()
+						});
+						message.Session = session;
+						session.AddResponseMessage(message);
+					}
+					catch (Exception ex)
+					{
+						FuelLog.Error(ex, "Couldn't decode response message", null);
+						this._metrics.AddCounter("InstallHelperIpcController", "IpcResponseDecodeFailed");
+					}
+				}
+			}
+			FuelLog.Info("Exiting IPC receive loop", null);
+			this.StopConnection(session);
+		}
+		
+		
+		private readonly IOSDriver _osDriver;
+		
+		
+		private readonly IProcessLauncher _processLauncher;
+		
+		
+		private readonly IMessengerHub _hub;
+		
+		
+		private readonly IMetricsPlugin _metrics;
+	}
+}

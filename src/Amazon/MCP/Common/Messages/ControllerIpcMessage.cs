@@ -1,0 +1,10 @@
+namespace Amazon.MCP.Common.Messages
+{
+	public class ControllerIpcMessage : IpcMessage
+	{
+		
+		public ControllerIpcMessage(object sender) : base(sender)
+		{
+		}
+	}
+}

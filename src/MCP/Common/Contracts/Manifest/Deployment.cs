@@ -1,0 +1,22 @@
+/*
+ * Maps a manifest file's deployment element to its s3 location, either through XmlSerializer or
+ * from a parsed XElement.
+ */
+using System.Xml.Linq;
+using System.Xml.Serialization;
+
+namespace MCP.Common.Contracts.Manifest
+{
+    public class Deployment
+    {
+        [XmlElement("s3")] 
+        public S3Location Location { get; set; }
+
+        public Deployment() { }
+
+        public Deployment(XElement element)
+        {
+            Location = new S3Location(element?.FirstChildElement("s3"));
+        }
+    }
+}
