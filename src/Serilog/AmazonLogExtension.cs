@@ -112,7 +112,7 @@ namespace Serilog
 
             // Unlike AmazonSink, this applies restrictedToMinimumLevel. Its default is the lowest
             // level, so by default every event the logger passes reaches the file.
-            return sinkConfiguration.Sink(logSink: amazonLogSink, restrictedToMinimumLevel: restrictedToMinimumLevel);
+            return sinkConfiguration.Sink(logEventSink: amazonLogSink, restrictedToMinimumLevel: restrictedToMinimumLevel);
         }
     }
 }

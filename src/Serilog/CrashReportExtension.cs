@@ -5,6 +5,7 @@
 using Amazon.MCP.Common.Logging.Sinks;
 using Serilog.Configuration;
 using Serilog.Core;
+using Serilog.Events;
 
 namespace Serilog
 {

@@ -89,7 +89,7 @@ namespace Amazon.MCP.Common.IPC
 		private void StopConnection(InstallHelperSession session)
 		{
 			bool isShuttingDown = session.IsShuttingDown;
-			if (isShuttingDown)
+			if (!isShuttingDown)
 			{
 				FuelLog.Info("Stopping session", new
 				{
@@ -132,6 +132,7 @@ namespace Amazon.MCP.Common.IPC
 					Hub = this._hub
 				};
 			}
+			session.IsShuttingDown = false;
 			session.CancelTokenBase = cancelToken;
 			session.AbortTokenSource = cts;
 			session.CancelToken = CancellationTokenSource.CreateLinkedTokenSource(cts.Token, cancelToken).Token;
@@ -334,7 +335,7 @@ namespace Amazon.MCP.Common.IPC
 				AppDataLocationOverride = this._osDriver.EnvironmentApplicationData,
 				IpcPipeName = pipeId
 			};
-			return this._processLauncher.LaunchProcess("Twitch Helper App", null, Path.Combine(Assembly.GetExecutingAssembly().Location, this._osDriver.GameInstallHelperPath), arg.Args, false, new int[1], null, ELaunchUAC.RUN_WITH_CURRENT_PRIVS__THIS_ALLOWS_ELEVATION, false, !this._osDriver.IsDevMode);
+			return this._processLauncher.LaunchProcess("Twitch Helper App", null, Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), this._osDriver.GameInstallHelperPath), arg.Args, false, new int[1], null, ELaunchUAC.RUN_WITH_CURRENT_PRIVS__THIS_ALLOWS_ELEVATION, false, !this._osDriver.IsDevMode);
 		}
 
 		

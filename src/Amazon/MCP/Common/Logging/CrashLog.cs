@@ -18,7 +18,7 @@ namespace Amazon.MCP.Common.Logging
 
         public static void WriteException(string appName, Exception crashException)
         {
-
+            (_logger ?? Log.Logger).Fatal(crashException, "{AppName:l} crashed, version {Version:l}", appName, AppInfo.Version);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Amazon.MCP.Common.Logging
 
         public static void WriteOneShotEvent(string message)
         {
-
+            (_logger ?? Log.Logger).Information("{PmetMessage:l} {Version:l}", message, AppInfo.Version);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace Amazon.MCP.Common.Messages
 			{
 				this.ReflectedType = string.Format("{0}, {1}", base.GetType().FullName, base.GetType().Assembly.GetName().Name);
 				char[] d = this.JsonData.ToCharArray();
-				byte[] bytes = new byte[d.Length];
+				byte[] bytes = new byte[Encoding.UTF8.GetByteCount(d)];
 				Encoding.UTF8.GetBytes(d, 0, d.Length).CopyTo(bytes, 0);
 				return bytes;
 			}

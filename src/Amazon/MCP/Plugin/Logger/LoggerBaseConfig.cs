@@ -47,7 +47,7 @@ namespace Amazon.MCP.Plugin.Logger
             // Debug in developer mode and Information otherwise. The same switch object is reused
             // on every rebuild, so any level change made through it survives
             // FlushAndRecreateLogger.
-            _levelSwitch = new LoggingLevelSwitch(minimumLevel: devMode ? LogEventLevel.Debug : LogEventLevel.Information);
+            _levelSwitch = new LoggingLevelSwitch(initialMinimumLevel: devMode ? LogEventLevel.Debug : LogEventLevel.Information);
             _curseLogger = curseLogger;
 
             recreateLogger();
@@ -91,13 +91,13 @@ namespace Amazon.MCP.Plugin.Logger
                 config = config.WriteTo
                 .AmazonLog(uploader, Path.Combine(logDir, $"{_loggerPrefix}fuel.log"), rollSpan: TimeSpan.FromMinutes(60),
                 registerSink: s => amazonLogs = s)
-                    .CrashReport(dumpDir);
+                    .WriteTo.CrashReport(dumpDir);
             }
             else
             {
                 config = config.WriteTo
                     .AmazonSink(logDir, prefix: "fuel_dev_mode-")
-                    .LiterateConsole();
+                    .WriteTo.LiterateConsole();
             }
 
             config = config.WriteTo

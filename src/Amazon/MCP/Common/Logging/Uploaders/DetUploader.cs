@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Net.Http;
 using System.Net.NetworkInformation;
@@ -145,7 +146,7 @@ namespace Amazon.MCP.Common.Logging.Uploaders
                     sw.Write(UnixNewLine);
                     sw.Write(content);
                     sw.Flush();
-                    var request = new HttpRequestMessage(HttpMethod.Post, GetUri(fileName, BaseAddress));
+                    var request = new HttpRequestMessage(HttpMethod.Post, GetUri(fileName, ConfigurationManager.AppSettings["DetBaseAddress"] ?? BaseAddress));
                     request.Headers.Add("User-Agent", _appInfo.HttpUserAgentName);
                     request.Content = new ByteArrayContent(ms.ToArray());
                     request.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("text/plain");
