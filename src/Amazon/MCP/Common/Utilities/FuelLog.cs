@@ -1,6 +1,6 @@
 /*
  * The app's structured log calls: a message and an optional data object, written through Serilog's
- * process logger.
+ * process logger. A null data object is left out.
  */
 using System;
 using Serilog;
@@ -10,25 +10,26 @@ namespace Amazon.MCP.Common.Utilities
     public static class FuelLog
     {
         private const string Template = "{Message:l} {@Data}";
+        private const string MessageOnly = "{Message:l}";
 
         public static void Info(string message, object data)
         {
-            Log.Logger.Information(Template, message, data);
+            Log.Logger.Information(data == null ? MessageOnly : Template, message, data);
         }
 
         public static void Warn(string message, object data)
         {
-            Log.Logger.Warning(Template, message, data);
+            Log.Logger.Warning(data == null ? MessageOnly : Template, message, data);
         }
 
         public static void Error(string message, object data)
         {
-            Log.Logger.Error(Template, message, data);
+            Log.Logger.Error(data == null ? MessageOnly : Template, message, data);
         }
 
         public static void Error(Exception ex, string message, object data)
         {
-            Log.Logger.Error(ex, Template, message, data);
+            Log.Logger.Error(ex, data == null ? MessageOnly : Template, message, data);
         }
     }
 }

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Globalization;
+using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Equ;
@@ -23,9 +24,10 @@ namespace MCP.Common.Contracts.Manifest
             string expiryTime = element?.Attribute(("expires"))?.Value;
             if (expiryTime != null)
             {
-                // The value needs exactly three fractional digits and a trailing Z, or ParseExact
-                // throws. A missing attribute leaves ExpiryTime at DateTime.MinValue.
-                ExpiryTime = DateTime.ParseExact(expiryTime, "yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+                // Any xs:dateTime is taken, the Z form of the service and the offset form that
+                // ToXml writes, as local time. A missing attribute leaves ExpiryTime at
+                // DateTime.MinValue.
+                ExpiryTime = XmlConvert.ToDateTime(expiryTime, XmlDateTimeSerializationMode.Local);
             }
         }
 
