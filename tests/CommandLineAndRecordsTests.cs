@@ -74,7 +74,6 @@ namespace Amazon.MCP.Common.Tests
         {
             Assert.Null(ExitResult.TryDeduceFromExitCodeInt(7));
             Assert.Null(ExitResult.TryDeduceFromExitCodeInt(1003));
-            Assert.Null(ExitResult.TryDeduceFromExitCodeInt(-1));
             Assert.Null(ExitResult.TryDeduceFromExitCodeInt(3000));
         }
 

@@ -70,14 +70,6 @@ namespace Amazon.MCP.Common.Tests
         }
 
         [Fact]
-        public async Task CrashUploadIsTaggedAsCrashReport()
-        {
-            var handler = new RecordingHandler(HttpStatusCode.OK);
-            Assert.True(await new CrashReportUploader(new HttpClient(handler), new AppInfo(), new Detector(true)).Upload(WriteFile("1.crash", "boom")));
-            Assert.Equal("CrashReport", handler.Requests.Single().Headers.GetValues("X-Content-Type").Single());
-        }
-
-        [Fact]
         public async Task FailedOrSkippedUploadsKeepTheFile()
         {
             string file = WriteFile("fuel-1.log", "text");

@@ -4,32 +4,42 @@
  */
 using System;
 using Serilog;
+using Serilog.Events;
 
 namespace Amazon.MCP.Common.Utilities
 {
     public static class FuelLog
     {
-        private const string Template = "{Message:l} {@Data}";
-        private const string MessageOnly = "{Message:l}";
-
         public static void Info(string message, object data)
         {
-            Log.Logger.Information(data == null ? MessageOnly : Template, message, data);
+            Write(LogEventLevel.Information, null, message, data);
         }
 
         public static void Warn(string message, object data)
         {
-            Log.Logger.Warning(data == null ? MessageOnly : Template, message, data);
+            Write(LogEventLevel.Warning, null, message, data);
         }
 
         public static void Error(string message, object data)
         {
-            Log.Logger.Error(data == null ? MessageOnly : Template, message, data);
+            Write(LogEventLevel.Error, null, message, data);
         }
 
         public static void Error(Exception ex, string message, object data)
         {
-            Log.Logger.Error(ex, data == null ? MessageOnly : Template, message, data);
+            Write(LogEventLevel.Error, ex, message, data);
+        }
+
+        private static void Write(LogEventLevel level, Exception ex, string message, object data)
+        {
+            if (data == null)
+            {
+                Log.Logger.Write(level, ex, "{Message:l}", message);
+            }
+            else
+            {
+                Log.Logger.Write(level, ex, "{Message:l} {@Data}", message, data);
+            }
         }
     }
 }
