@@ -10,7 +10,7 @@ namespace Amazon.MCP.Common.Utilities
 {
     public class HashCache
     {
-        private readonly ConcurrentDictionary<string, Entry> _entries = new ConcurrentDictionary<string, Entry>(StringComparer.OrdinalIgnoreCase);
+        private readonly ConcurrentDictionary<string, Entry> _entries = new ConcurrentDictionary<string, Entry>();
 
         public string GetCachedFileHash(string path)
         {
