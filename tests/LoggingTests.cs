@@ -11,12 +11,14 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Amazon.MCP.Common.Configuration;
+using Amazon.MCP.Common.Logging;
 using Amazon.MCP.Common.Logging.Sinks;
 using Amazon.MCP.Common.Logging.Uploaders;
 using Amazon.MCP.Plugin.Logger;
 using Curse.Logging;
 using Ext.Auth.Map;
 using Serilog;
+using Serilog.Core;
 using Serilog.Events;
 using Serilog.Parsing;
 using Xunit;
@@ -176,6 +178,37 @@ namespace Amazon.MCP.Common.Tests
             finally
             {
                 Directory.Delete(osDriver.DataFolder, true);
+            }
+        }
+
+        [Fact]
+        public void CrashAndMetricEventsGoThroughTheirOwnLoggers()
+        {
+            var crashes = new CollectingSink();
+            var metrics = new CollectingSink();
+            CrashLog.Logger = new LoggerConfiguration().WriteTo.Sink(crashes).CreateLogger();
+            PmetLog.Logger = new LoggerConfiguration().WriteTo.Sink(metrics).CreateLogger();
+            var exception = new InvalidOperationException("boom");
+
+            CrashLog.WriteException("Launcher", exception);
+            PmetLog.WriteOneShotEvent("InstallStarted");
+
+            LogEvent crash = crashes.Events.Single();
+            Assert.Equal(LogEventLevel.Fatal, crash.Level);
+            Assert.Same(exception, crash.Exception);
+            Assert.Contains("Launcher", crash.RenderMessage());
+            LogEvent metric = metrics.Events.Single();
+            Assert.Equal(LogEventLevel.Information, metric.Level);
+            Assert.Contains("InstallStarted", metric.RenderMessage());
+        }
+
+        private class CollectingSink : ILogEventSink
+        {
+            public List<LogEvent> Events { get; } = new List<LogEvent>();
+
+            public void Emit(LogEvent logEvent)
+            {
+                Events.Add(logEvent);
             }
         }
 

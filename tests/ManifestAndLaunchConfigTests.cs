@@ -86,32 +86,42 @@ namespace Amazon.MCP.Common.Tests
         }
 
         [Fact]
-        public void FolderOperationsStayInsideTheFolder()
+        public void FolderOperationsStayInsideARelativeFolder()
         {
             Manifest manifest = Parse(ManifestXml.Replace("<file>\n      <content type='text/plain'",
-                "<file><installation><local path='..' name='outside.txt'/></installation></file>\n    <file>\n      <content type='text/plain'"));
+                "<file><installation><local path='../outside' name='deep.txt'/></installation></file>\n    <file>\n      <content type='text/plain'"));
             Assert.Equal(3, manifest.Files.Count);
             Directory.CreateDirectory(_folder);
+            string currentDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(_folder);
+            try
+            {
+                manifest.CreateDirectories("install");
+                Assert.True(Directory.Exists(Path.Combine(_folder, "bin")));
+                Assert.True(Directory.Exists(Path.Combine(_folder, "data", "levels")));
+                Assert.False(Directory.Exists(Path.Combine(_folder, "..", "outside")));
 
-            manifest.CreateDirectories(_folder);
-            Assert.True(Directory.Exists(Path.Combine(_folder, "bin")));
-            Assert.True(Directory.Exists(Path.Combine(_folder, "data", "levels")));
+                WriteFile("bin/game.exe", "game");
+                WriteFile("data/levels/one.txt", "level");
+                WriteFile("data/notes.txt", "kept");
+                WriteFile("../outside/deep.txt", "kept");
+                Assert.Equal(9, manifest.ComputeBytesNeededToHash(new HashCache(), "install"));
 
-            WriteFile("bin/game.exe", "game");
-            WriteFile("data/levels/one.txt", "level");
-            WriteFile("data/notes.txt", "kept");
-            WriteFile("../outside.txt", "kept");
+                manifest.DeleteFiles("install");
 
-            manifest.DeleteFiles(_folder);
+                Assert.False(Directory.Exists(Path.Combine(_folder, "bin")));
+                Assert.False(Directory.Exists(Path.Combine(_folder, "data", "levels")));
+                Assert.True(File.Exists(Path.Combine(_folder, "data", "notes.txt")));
+                Assert.True(File.Exists(Path.Combine(_folder, "..", "outside", "deep.txt")));
 
-            Assert.False(Directory.Exists(Path.Combine(_folder, "bin")));
-            Assert.False(Directory.Exists(Path.Combine(_folder, "data", "levels")));
-            Assert.True(File.Exists(Path.Combine(_folder, "data", "notes.txt")));
-            Assert.True(File.Exists(Path.Combine(_folder, "..", "outside.txt")));
-
-            File.Delete(Path.Combine(_folder, "data", "notes.txt"));
-            manifest.DeleteFiles(_folder);
-            Assert.False(Directory.Exists(_folder));
+                File.Delete(Path.Combine(_folder, "data", "notes.txt"));
+                manifest.DeleteFiles("install");
+                Assert.False(Directory.Exists(_folder));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = currentDirectory;
+            }
         }
 
         [Fact]

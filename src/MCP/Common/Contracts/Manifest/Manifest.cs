@@ -194,9 +194,9 @@ namespace MCP.Common.Contracts.Manifest
         /// <summary>
         /// Resolves folder (null or empty meaning the current directory) and the combined path to
         /// absolute form, then tests, ignoring case, that the path starts with folder plus a
-        /// trailing separator. Example: folder C:\Games and path ..\x.dll resolve to C:\x.dll,
-        /// which fails; the added separator also keeps C:\GamesOld\y from passing as inside
-        /// C:\Games.
+        /// trailing separator. Example: folder C:\Games and path C:\Games\..\x.dll resolve to
+        /// C:\x.dll, which fails; the added separator also keeps C:\GamesOld\y from passing as
+        /// inside C:\Games. The path is the one the caller already joined to folder.
         /// </summary>
         private static bool IsInsideFolder(string folder, string filePath)
         {
@@ -204,7 +204,7 @@ namespace MCP.Common.Contracts.Manifest
             string prefix = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString())
                 ? baseDir
                 : baseDir + Path.DirectorySeparatorChar;
-            string fullPath = Path.GetFullPath(Path.Combine(baseDir, filePath));
+            string fullPath = Path.GetFullPath(filePath);
             return fullPath.StartsWith(prefix, StringComparison.OrdinalIgnoreCase);
         }
     }
