@@ -33,6 +33,18 @@ namespace Amazon.MCP.Common.Tests
             return response.Message;
         }
 
+        private static bool HasExited(int processId)
+        {
+            try
+            {
+                return Process.GetProcessById(processId).HasExited;
+            }
+            catch (ArgumentException)
+            {
+                return true;
+            }
+        }
+
         [Fact]
         public void EachRequestIsAnsweredAndStopEndsTheHelper()
         {
@@ -82,6 +94,32 @@ namespace Amazon.MCP.Common.Tests
             Assert.Contains("IpcPipeClosedRecoverable", _metrics.Counters);
             Assert.Equal(IpcEnsureInitialRequirementsComplete.EResult.Succeeded,
                 Ask<IpcEnsureInitialRequirementsComplete>(controller, session, new IpcEnsureInitialRequirements(controller)).Result);
+            controller.Stop(session, true);
+        }
+
+        [Fact]
+        public void RestartHandsTheLiveSessionToANewHelper()
+        {
+            InstallHelperIpcController controller = Controller();
+            InstallHelperSession session = controller.Start(_hub);
+            int firstProcessId = session.ProcessId;
+            Ask<IpcEnsureInitialRequirementsComplete>(controller, session, new IpcEnsureInitialRequirements(controller));
+
+            controller.Restart(session);
+            int secondProcessId = session.ProcessId;
+
+            Assert.NotEqual(firstProcessId, secondProcessId);
+            Assert.Equal(IpcEnsureInitialRequirementsComplete.EResult.Succeeded,
+                Ask<IpcEnsureInitialRequirementsComplete>(controller, session, new IpcEnsureInitialRequirements(controller)).Result);
+            var sw = Stopwatch.StartNew();
+            while (!HasExited(firstProcessId) && sw.ElapsedMilliseconds < InstallHelperIpcController.FORCE_CLOSE_AFTER_MS)
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.True(HasExited(firstProcessId));
+            Thread.Sleep(500);
+            Assert.Equal(secondProcessId, session.ProcessId);
             controller.Stop(session, true);
         }
 

@@ -81,8 +81,11 @@ namespace Amazon.MCP.Common.IPC
 				ProcessId = session?.ProcessId,
 				SessionId = session?.SessionId
 			});
-			this.StopConnection(session);
-			this.StartConnection(session, session.CancelTokenBase);
+			lock (session.SendLock)
+			{
+				this.StopConnection(session);
+				this.StartConnection(session, session.CancelTokenBase);
+			}
 		}
 
 		
@@ -108,7 +111,8 @@ namespace Amazon.MCP.Common.IPC
 				bool flag2 = session.ProcessId > 0;
 				if (flag2)
 				{
-					Task.Run(() => this.WatchForTerminationAsync(session));
+					// Not through Task.Run: the watch takes the process id before a Restart replaces it.
+					_ = this.WatchForTerminationAsync(session);
 				}
 			}
 		}
@@ -284,7 +288,8 @@ namespace Amazon.MCP.Common.IPC
 		
 		public async Task WatchForTerminationAsync(InstallHelperSession session)
 		{
-			bool flag = session.ProcessId > 0;
+			int processId = session.ProcessId;
+			bool flag = processId > 0;
 			if (flag)
 			{
 				Stopwatch sw = new Stopwatch();
@@ -294,7 +299,7 @@ namespace Amazon.MCP.Common.IPC
 				{
 					try
 					{
-						bool hasExited = Process.GetProcessById(session.ProcessId).HasExited;
+						bool hasExited = Process.GetProcessById(processId).HasExited;
 						if (hasExited)
 						{
 							exited = true;
@@ -316,7 +321,13 @@ namespace Amazon.MCP.Common.IPC
 				}
 				else
 				{
-					session.ProcessId = -1;
+					lock (session.SendLock)
+					{
+						if (session.ProcessId == processId)
+						{
+							session.ProcessId = -1;
+						}
+					}
 				}
 			}
 		}
@@ -390,8 +401,17 @@ namespace Amazon.MCP.Common.IPC
 			sw.Start();
 			FuelLog.Info("Entering IPC receive loop", null);
 			bool terminatedConnection;
-			while (!session.CancelToken.IsCancellationRequested && !session.IsShuttingDown)
+			while (true)
 			{
+				CancellationTokenSource abortSource;
+				lock (session.SendLock)
+				{
+					if (session.CancelToken.IsCancellationRequested || session.IsShuttingDown)
+					{
+						break;
+					}
+					abortSource = session.AbortTokenSource;
+				}
 				bool flag = !session.IsConnected;
 				if (flag)
 				{
@@ -403,6 +423,10 @@ namespace Amazon.MCP.Common.IPC
 					bool flag2 = !terminatedConnection;
 					if (flag2)
 					{
+						if (abortSource.IsCancellationRequested)
+						{
+							continue;
+						}
 						FuelLog.Warn("read not successful, terminating receive loop", null);
 						break;
 					}
