@@ -68,7 +68,7 @@ namespace Amazon.MCP.Common.Tests
             Assert.Equal("log", request.Headers.GetValues("X-Upload-Tag").Single());
             Assert.Equal(new AppInfo().DeviceSerialId, request.Headers.GetValues("X-DSN").Single());
             Assert.Equal(new AppInfo().Version, request.Headers.GetValues("X-DeviceFirmwareVersion").Single());
-            Assert.Equal("MFBS/1.0 1\nContent-Name: Content\nContent-Encoding: text\nContent-Length: 20\n\n\nline one\nline two ü\n", handler.Bodies.Single());
+            Assert.Equal("MFBS/1.0 1\nContent-Name: Content\nContent-Encoding: text\nContent-Length: 21\n\n\nline one\nline two ü\n", handler.Bodies.Single());
         }
 
         [Fact]

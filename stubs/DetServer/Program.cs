@@ -1,7 +1,7 @@
 /*
  * Stand-in for the DET log server: DetServer.exe <port> <folder>. It listens on
  * http://127.0.0.1:<port>/ and takes each POST from DetUploader: a body that does not start with
- * MFBS/1.0 is answered 400; otherwise the content that ends the body (as long as its
+ * MFBS/1.0 is answered 400; otherwise the content that ends the body (as many bytes as its
  * Content-Length header says) is stored in <folder>/<key query value> and answered 200, with one
  * line printed per upload.
  */
@@ -64,14 +64,14 @@ namespace DetServer
                 .FirstOrDefault(line => line.StartsWith(LengthHeader, StringComparison.Ordinal));
             int length;
             if (request.HttpMethod != "POST" || !text.StartsWith(Magic, StringComparison.Ordinal) || lengthHeader == null
-                || !int.TryParse(lengthHeader.Substring(LengthHeader.Length), out length) || length > text.Length
+                || !int.TryParse(lengthHeader.Substring(LengthHeader.Length), out length) || length > body.Length
                 || string.IsNullOrEmpty(key) || key.IndexOfAny(Path.GetInvalidFileNameChars().Concat(new[] { '/', '\\' }).ToArray()) >= 0)
             {
                 return 400;
             }
 
             string file = Path.Combine(folder, key);
-            File.WriteAllText(file, text.Substring(text.Length - length), new UTF8Encoding(false));
+            File.WriteAllBytes(file, body.Skip(body.Length - length).ToArray());
             Console.WriteLine("{0} {1} {2}", request.Headers["X-Content-Type"], request.Headers["X-Upload-Tag"], file);
             return 200;
         }

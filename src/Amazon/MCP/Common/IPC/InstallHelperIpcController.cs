@@ -172,6 +172,7 @@ namespace Amazon.MCP.Common.IPC
 					if (flag3)
 					{
 						this._metrics.AddCounter("InstallHelperIpcController", "IpcInitTimeout");
+						this.StopConnection(session);
 						throw new Exception("Couldn't connect IPC (timeout)");
 					}
 					session.IsConnected = true;

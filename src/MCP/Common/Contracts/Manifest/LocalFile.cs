@@ -23,7 +23,7 @@ namespace MCP.Common.Contracts.Manifest
 
             // Path "bin" with name "game.exe" gives bin\game.exe on Windows, and ToString returns
             // this combined value.
-            FilePath = System.IO.Path.Combine(Path, FileName);
+            FilePath = System.IO.Path.Combine(Path ?? string.Empty, FileName ?? string.Empty);
         }
 
         [XmlAttribute("path")]

@@ -137,7 +137,7 @@ namespace Amazon.MCP.Common.Logging.Uploaders
                 using (var contentReader = new StreamReader(contentStream, Constants.UTF8NoBOM))
                 {
                     var content = await contentReader.ReadToEndAsync();
-                    var contentLength = content.Length;
+                    var contentLength = Constants.UTF8NoBOM.GetByteCount(content);
                     sw.Write("MFBS/1.0 {1}{0}", UnixNewLine, 1);
                     sw.Write("Content-Name: {1}{0}", UnixNewLine, "Content");
                     sw.Write("Content-Encoding: {1}{0}", UnixNewLine, "text");
