@@ -38,29 +38,22 @@ namespace Amazon.MCP.Common.IPC
 		public InstallHelperSession Start(IMessengerHub hub, CancellationToken cancelToken = default(CancellationToken))
 		{
 			InstallHelperSession session = this.StartConnection(null, cancelToken);
-			bool flag = (int)session.StatusAfterLaunch != 0;
-			InstallHelperSession result;
-			if (flag)
+			if (session.StatusAfterLaunch != EGameActionResult.Succeeded)
 			{
-				result = session;
+				return session;
 			}
-			else
-			{
-				session.ListenLoopThread = new Thread(delegate() {
-					this.ReceiveThreadLoop(session);
-				}) { IsBackground = true, Name = string.Format("InstallHelperIpc_{0}", session.SessionId) };
-				session.ListenLoopThread.Start();
-				result = session;
-			}
-			return result;
+			session.ListenLoopThread = new Thread(delegate() {
+				this.ReceiveThreadLoop(session);
+			}) { IsBackground = true, Name = string.Format("InstallHelperIpc_{0}", session.SessionId) };
+			session.ListenLoopThread.Start();
+			return session;
 		}
 
 		
 		public void Stop(InstallHelperSession session, bool sendTerminationMessage)
 		{
 			FuelLog.Info("Stopping IPC session", null);
-			bool flag = sendTerminationMessage && session.IsConnected && !session.IsShuttingDown;
-			if (flag)
+			if (sendTerminationMessage && session.IsConnected && !session.IsShuttingDown)
 			{
 				FuelLog.Info("Requesting termination from IPC", null);
 				SendAndWaitResponse<IpcTerminateAck> response = this.SendAndWaitForNextAsync<IpcTerminateAck>(session, new IpcTerminate(this), TimeSpan.FromSeconds(10.0)).GetAwaiter().GetResult();
@@ -91,8 +84,7 @@ namespace Amazon.MCP.Common.IPC
 		
 		private void StopConnection(InstallHelperSession session)
 		{
-			bool isShuttingDown = session.IsShuttingDown;
-			if (!isShuttingDown)
+			if (!session.IsShuttingDown)
 			{
 				FuelLog.Info("Stopping session", new
 				{
@@ -102,14 +94,12 @@ namespace Amazon.MCP.Common.IPC
 				});
 				session.IsShuttingDown = true;
 				session.AbortTokenSource.Cancel();
-				bool flag = session.IpcServer != null;
-				if (flag)
+				if (session.IpcServer != null)
 				{
 					session.IpcServer.Dispose();
 				}
 				session.IpcServer = null;
-				bool flag2 = session.ProcessId > 0;
-				if (flag2)
+				if (session.ProcessId > 0)
 				{
 					// Not through Task.Run: the watch takes the process id before a Restart replaces it.
 					_ = this.WatchForTerminationAsync(session);
@@ -128,8 +118,7 @@ namespace Amazon.MCP.Common.IPC
 			});
 			CancellationTokenSource cts = new CancellationTokenSource();
 			InstallHelperSession session = previousSession;
-			bool flag = previousSession == null;
-			if (flag)
+			if (previousSession == null)
 			{
 				session = new InstallHelperSession
 				{
@@ -146,7 +135,7 @@ namespace Amazon.MCP.Common.IPC
 				session.IpcServer = null;
 				try
 				{
-					session.IpcServer = new BufferedIPC(Curse.Tools.IPC.IPCType.Server, session.PipeId);
+					session.IpcServer = new BufferedIPC(IPCType.Server, session.PipeId);
 				}
 				catch
 				{
@@ -158,8 +147,7 @@ namespace Amazon.MCP.Common.IPC
 				{
 					session.ProcessId = (launch.Process?.Id ?? -1);
 					session.StatusAfterLaunch = launch.Status;
-					bool flag2 = (int)session.StatusAfterLaunch != 0;
-					if (flag2)
+					if (session.StatusAfterLaunch != EGameActionResult.Succeeded)
 					{
 						FuelLog.Error("Failed to launch helper app", new
 						{
@@ -168,8 +156,7 @@ namespace Amazon.MCP.Common.IPC
 						return session;
 					}
 					session.UptimeStopwatch.Start();
-					bool flag3 = !session.IpcServer.Wait(15000);
-					if (flag3)
+					if (!session.IpcServer.Wait(WAIT_TIMEOUT_MS))
 					{
 						this._metrics.AddCounter("InstallHelperIpcController", "IpcInitTimeout");
 						this.StopConnection(session);
@@ -189,37 +176,29 @@ namespace Amazon.MCP.Common.IPC
 		
 		public bool Send(InstallHelperSession session, ControllerIpcMessage msg)
 		{
-			bool flag = session.IsTerminationRequested;
-			if (flag)
+			if (session.IsTerminationRequested)
 			{
 				FuelLog.Warn("Sending messages after termination request", null);
 			}
-			bool isShuttingDown = session.IsShuttingDown;
-			bool result;
-			if (isShuttingDown)
+			if (session.IsShuttingDown)
 			{
 				FuelLog.Error("Sending messages during shutdown", null);
-				result = false;
+				return false;
 			}
-			else
+			if (msg is IpcTerminate)
 			{
-				bool flag2 = msg is IpcTerminate;
-				if (flag2)
-				{
-					session.IsTerminationRequested = true;
-				}
-				bool toret;
-				lock (session.SendLock)
-				{
-					FuelLog.Info("Sending InstallHelper command", new
-					{
-						Type = msg.GetType()
-					});
-					this.WrapConnectionPolicy<bool>(() => session.IpcServer.Write(msg.GetBytes()), session, out toret);
-				}
-				result = toret;
+				session.IsTerminationRequested = true;
 			}
-			return result;
+			bool succeeded;
+			lock (session.SendLock)
+			{
+				FuelLog.Info("Sending InstallHelper command", new
+				{
+					Type = msg.GetType()
+				});
+				this.WrapConnectionPolicy<bool>(() => session.IpcServer.Write(msg.GetBytes()), session, out succeeded);
+			}
+			return succeeded;
 		}
 
 		
@@ -241,20 +220,17 @@ namespace Amazon.MCP.Common.IPC
 			while (!session.CancelToken.IsCancellationRequested && session.IsConnected && !timedOut)
 			{
 				ret.Message = session.TryTake<THelperMessage>();
-				bool flag = ret.Message != null;
-				if (flag)
+				if (ret.Message != null)
 				{
 					break;
 				}
 				await Task.Delay(TimeSpan.FromMilliseconds(100.0));
-				timedOut = (timeout != default(TimeSpan) && timeout.TotalMilliseconds <= (double)sw.ElapsedMilliseconds);
+				timedOut = (timeout != default(TimeSpan) && timeout.TotalMilliseconds <= sw.ElapsedMilliseconds);
 			}
 			sw.Stop();
-			bool flag2 = ret.Message == null || timedOut;
-			if (flag2)
+			if (ret.Message == null || timedOut)
 			{
-				bool isConnected = session.IsConnected;
-				if (isConnected)
+				if (session.IsConnected)
 				{
 					ret.Result = SendAndWaitResponse<THelperMessage>.EResult.Failure_Timeout;
 					this._metrics.AddCounter("InstallHelperIpcController", "IpcMsgTimeout");
@@ -265,8 +241,7 @@ namespace Amazon.MCP.Common.IPC
 					this._metrics.AddCounter("InstallHelperIpcController", "IpcLostConnection");
 				}
 			}
-			bool flag3 = ret.Result == SendAndWaitResponse<THelperMessage>.EResult.Success;
-			if (flag3)
+			if (ret.Result == SendAndWaitResponse<THelperMessage>.EResult.Success)
 			{
 				FuelLog.Info("Response result successful", new
 				{
@@ -290,18 +265,16 @@ namespace Amazon.MCP.Common.IPC
 		public async Task WatchForTerminationAsync(InstallHelperSession session)
 		{
 			int processId = session.ProcessId;
-			bool flag = processId > 0;
-			if (flag)
+			if (processId > 0)
 			{
 				Stopwatch sw = new Stopwatch();
 				sw.Start();
 				bool exited = false;
-				while (sw.ElapsedMilliseconds < 30000L)
+				while (sw.ElapsedMilliseconds < FORCE_CLOSE_AFTER_MS)
 				{
 					try
 					{
-						bool hasExited = Process.GetProcessById(processId).HasExited;
-						if (hasExited)
+						if (Process.GetProcessById(processId).HasExited)
 						{
 							exited = true;
 							break;
@@ -314,8 +287,7 @@ namespace Amazon.MCP.Common.IPC
 					}
 					await Task.Delay(100);
 				}
-				bool flag2 = !exited;
-				if (flag2)
+				if (!exited)
 				{
 					FuelLog.Error("Helper process still running after attempted termination", null);
 					this._metrics.AddCounter("InstallHelperIpcController", "ProcessTerminateFailed");
@@ -347,7 +319,7 @@ namespace Amazon.MCP.Common.IPC
 				AppDataLocationOverride = this._osDriver.EnvironmentApplicationData,
 				IpcPipeName = pipeId
 			};
-			return this._processLauncher.LaunchProcess("Twitch Helper App", null, Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), this._osDriver.GameInstallHelperPath), arg.Args, false, new int[1], null, ELaunchUAC.RUN_WITH_CURRENT_PRIVS__THIS_ALLOWS_ELEVATION, false, !this._osDriver.IsDevMode);
+			return this._processLauncher.LaunchProcess("Twitch Helper App", null, Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), this._osDriver.GameInstallHelperPath), arg.Args, false, new[] { 0 }, null, ELaunchUAC.RUN_WITH_CURRENT_PRIVS__THIS_ALLOWS_ELEVATION, false, !this._osDriver.IsDevMode);
 		}
 
 		
@@ -358,15 +330,13 @@ namespace Amazon.MCP.Common.IPC
 			{
 				Policy policy = Policy.Handle<IOException>().WaitAndRetry(1, (int i) => TimeSpan.FromSeconds(2.0), delegate(Exception e, TimeSpan ts)
 				{
-					bool flag2 = !session.IsTerminationRequested;
-					if (flag2)
+					if (!session.IsTerminationRequested)
 					{
 						session.IsConnected = false;
 						FuelLog.Error(e, "IPC pipe unexpectedly closed, attempting to relaunch helper exe", null);
 						this._metrics.AddCounter("InstallHelperIpcController", "IpcPipeClosedRecoverable");
 						this.Restart(session);
-						bool flag3 = (int)session.StatusAfterLaunch != 0;
-						if (flag3)
+						if (session.StatusAfterLaunch != EGameActionResult.Succeeded)
 						{
 							FuelLog.Error("Failed to launch helper app", new
 							{
@@ -378,12 +348,11 @@ namespace Amazon.MCP.Common.IPC
 				});
 				return policy.Execute<TRet>(lambda);
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				bool flag = !session.IsTerminationRequested;
-				if (flag)
+				if (!session.IsTerminationRequested)
 				{
-					FuelLog.Error(e2, "Lost IPC connection", new
+					FuelLog.Error(ex, "Lost IPC connection", new
 					{
 						session.PipeId,
 						session.UptimeStopwatch.Elapsed.TotalSeconds
@@ -401,7 +370,7 @@ namespace Amazon.MCP.Common.IPC
 			Stopwatch sw = new Stopwatch();
 			sw.Start();
 			FuelLog.Info("Entering IPC receive loop", null);
-			bool terminatedConnection;
+			bool readSucceeded;
 			while (true)
 			{
 				CancellationTokenSource abortSource;
@@ -413,16 +382,14 @@ namespace Amazon.MCP.Common.IPC
 					}
 					abortSource = session.AbortTokenSource;
 				}
-				bool flag = !session.IsConnected;
-				if (flag)
+				if (!session.IsConnected)
 				{
 					Thread.Sleep(100);
 				}
 				else
 				{
-					byte[] bytes = this.WrapConnectionPolicy<byte[]>(() => session.IpcServer.Read(), session, out terminatedConnection);
-					bool flag2 = !terminatedConnection;
-					if (flag2)
+					byte[] bytes = this.WrapConnectionPolicy<byte[]>(() => session.IpcServer.Read(), session, out readSucceeded);
+					if (!readSucceeded)
 					{
 						if (abortSource.IsCancellationRequested)
 						{
