@@ -12,9 +12,7 @@ using System.Text;
 using Amazon.MCP.Common.Logging.Sinks;
 using Amazon.MCP.Common.Logging.Uploaders;
 using Serilog.Configuration;
-using Serilog.Core;
 using Serilog.Events;
-using Serilog.Formatting;
 
 namespace Serilog
 {

@@ -4,7 +4,6 @@
  */
 using Amazon.MCP.Common.Logging.Sinks;
 using Serilog.Configuration;
-using Serilog.Core;
 using Serilog.Events;
 
 namespace Serilog

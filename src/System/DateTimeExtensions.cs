@@ -2,7 +2,6 @@
  * Converts a DateTimeOffset to milliseconds since the Unix epoch in UTC, rounded to a whole
  * number, so one second after the epoch gives 1000.
  */
-using System;
 
 namespace System
 {

@@ -3,7 +3,6 @@
  * one-argument ToHashString uses MD5 with Encoding.Default, so its result for non-ASCII text
  * depends on the machine's ANSI code page.
  */
-using System;
 using System.Security.Cryptography;
 using System.Text;
 

@@ -3,7 +3,6 @@
  * has been collected, disposal does nothing.
  */
 using System;
-using System.Linq;
 using System.Reflection;
 
 namespace TinyMessenger

@@ -1,7 +1,6 @@
 /*
  * Migration outcomes 0 to 4; ExitResult adds 2000 to form their exit codes.
  */
-using Amazon.MCP.Common.Exceptions;
 
 namespace Amazon.MCP.Common.Contracts
 {

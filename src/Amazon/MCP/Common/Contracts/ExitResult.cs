@@ -6,7 +6,6 @@
  * code and then the matching enum value. The file also defines the app result codes and a
  * diagnostics upload mode.
  */
-using Amazon.MCP.Common.Exceptions;
 using System;
 
 namespace Amazon.MCP.Common.Contracts

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -9,10 +8,8 @@ using Amazon.MCP.Common.CommandLineParser;
 using Amazon.MCP.Common.Contracts;
 using Amazon.MCP.Common.Messages;
 using Amazon.MCP.Common.Utilities;
-using Curse.Logging;
 using Curse.Tools.IPC;
 using Polly;
-using Serilog.Events;
 
 namespace Amazon.MCP.Common.IPC
 {

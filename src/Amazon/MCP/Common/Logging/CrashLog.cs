@@ -1,7 +1,6 @@
 using System;
 using Amazon.MCP.Common.Configuration;
 using Serilog;
-using Serilog.Configuration;
 
 namespace Amazon.MCP.Common.Logging
 {

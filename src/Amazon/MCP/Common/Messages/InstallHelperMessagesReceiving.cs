@@ -1,10 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
-using System.Threading;
-using Amazon.MCP.Common.Contracts;
-using Amazon.MCP.Common.IPC;
-using Amazon.MCP.Common.Messages;
-using Newtonsoft.Json;
 
 namespace Amazon.MCP.Common.Messages
 {

@@ -1,7 +1,3 @@
-using System.Runtime.CompilerServices;
-using Amazon.MCP.Common.IPC;
-using Newtonsoft.Json;
-
 namespace Amazon.MCP.Common.Messages
 {
 	public class IpcInstallPrereqs : ControllerIpcMessage

@@ -1,15 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
-using System.Reflection;
 using System.Text;
-using Amazon.MCP.Common.Contracts;
 using Amazon.MCP.Common.IPC;
 using Amazon.MCP.Common.Utilities;
-using Curse.Logging;
 using Equ;
 using Newtonsoft.Json;
-using Polly;
 using TinyMessenger;
 
 namespace Amazon.MCP.Common.Messages
@@ -71,29 +65,25 @@ namespace Amazon.MCP.Common.Messages
 		
 		public static IpcMessage Decode(object newSender, byte[] bytes)
 		{
-			bool flag = bytes == null;
-			if (flag)
+			if (bytes == null)
 			{
 				throw new ArgumentNullException("bytes");
 			}
 			string json = "";
 			try
 			{
-				bool flag2 = bytes.Length == 0;
-				if (flag2)
+				if (bytes.Length == 0)
 				{
 					throw new Exception("No bytes in message");
 				}
 				json = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 				Type type = Type.GetType(JsonConvert.DeserializeObject<IpcMessage>(json).ReflectedType);
-				bool unknownType = type == null || !typeof(IpcMessage).IsAssignableFrom(type);
-				if (unknownType)
+				if (type == null || !typeof(IpcMessage).IsAssignableFrom(type))
 				{
 					throw new IpcMessageDecodeException("Message decode error", null);
 				}
 				IpcMessage msg = JsonConvert.DeserializeObject(json, type) as IpcMessage;
-				bool flag3 = msg == null;
-				if (flag3)
+				if (msg == null)
 				{
 					throw new IpcMessageDecodeException("Message decode error", null);
 				}
@@ -116,7 +106,7 @@ namespace Amazon.MCP.Common.Messages
 		{
 			try
 			{
-				this.ReflectedType = string.Format("{0}, {1}", base.GetType().FullName, base.GetType().Assembly.GetName().Name);
+				this.ReflectedType = string.Format("{0}, {1}", this.GetType().FullName, this.GetType().Assembly.GetName().Name);
 				char[] d = this.JsonData.ToCharArray();
 				byte[] bytes = new byte[Encoding.UTF8.GetByteCount(d)];
 				Encoding.UTF8.GetBytes(d, 0, d.Length).CopyTo(bytes, 0);
@@ -126,7 +116,7 @@ namespace Amazon.MCP.Common.Messages
 			{
 				FuelLog.Error(e, "Couldn't encode message", new
 				{
-					Type = base.GetType()
+					Type = this.GetType()
 				});
 				throw new IpcMessageEncodeException("Message encode error", e);
 			}

@@ -4,7 +4,6 @@
  * counts. IsRunning follows RunningState.
  */
 using System;
-using Equ;
 
 namespace Amazon.MCP.Common.Messages
 {

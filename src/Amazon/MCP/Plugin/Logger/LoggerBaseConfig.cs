@@ -15,11 +15,9 @@ using Amazon.MCP.Common.Logging.Sinks;
 using Amazon.MCP.Common.Logging.Uploaders;
 using Curse.Logging;
 using Serilog;
-using Serilog.Configuration;
 using Serilog.Core;
 using Serilog.Enrichers;
 using Serilog.Events;
-using TinyMessenger;
 
 namespace Amazon.MCP.Plugin.Logger
 {

@@ -2,7 +2,6 @@
  * Manifest entry for a local file, read from an XML element's path and name attributes or by
  * XmlSerializer, with memberwise value equality through Equ.
  */
-using System.IO;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Equ;

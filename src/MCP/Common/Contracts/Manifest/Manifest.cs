@@ -13,7 +13,6 @@ using System.IO;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Amazon.MCP.Common.Utilities;
-using MCP.Common.Contracts.Manifest;
 
 namespace MCP.Common.Contracts.Manifest
 {

@@ -3,7 +3,6 @@
  * attributes or by XmlSerializer, and compared memberwise.
  */
 using System;
-using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;

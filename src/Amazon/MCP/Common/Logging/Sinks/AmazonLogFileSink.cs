@@ -1,5 +1,4 @@
 using Amazon.MCP.Common.Configuration;
-using Serilog;
 using Serilog.Configuration;
 using Serilog.Formatting;
 using System;
