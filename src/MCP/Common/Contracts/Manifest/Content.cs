@@ -17,9 +17,9 @@ namespace MCP.Common.Contracts.Manifest
 
         public Content(XElement element)
         {
-            this.Type = element?.Attribute(("type"))?.Value;
+            this.Type = element?.Attribute("type")?.Value;
             // A missing or non-numeric length leaves Length at 0 instead of throwing.
-            if (long.TryParse(element?.Attribute(("length"))?.Value, out long length))
+            if (long.TryParse(element?.Attribute("length")?.Value, out long length))
             {
                 this.Length = length;
             }

@@ -17,8 +17,8 @@ namespace MCP.Common.Contracts.Manifest
 
         public LocalFile(XElement element)
         {
-            Path = element?.Attribute(("path"))?.Value;
-            FileName = element?.Attribute(("name"))?.Value;
+            Path = element?.Attribute("path")?.Value;
+            FileName = element?.Attribute("name")?.Value;
 
             // Path "bin" with name "game.exe" gives bin\game.exe on Windows, and ToString returns
             // this combined value.

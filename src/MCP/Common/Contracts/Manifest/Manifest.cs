@@ -49,9 +49,9 @@ namespace MCP.Common.Contracts.Manifest
         public Manifest(XDocument doc) : this()
         {
             NS = doc.Root.Name.Namespace;
-            foreach (var fileElement in doc.Root.Elements(NS + "files"))
+            foreach (var filesElement in doc.Root.Elements(NS + "files"))
             {
-                foreach (var element in fileElement.Elements(NS + "file"))
+                foreach (var element in filesElement.Elements(NS + "file"))
                 {
                     Files.Add(new ManifestFile(element));
                 }
@@ -110,7 +110,6 @@ namespace MCP.Common.Contracts.Manifest
             foreach (ManifestFile file in Files)
             {
                 string filePath = Path.Combine(folder, file.extractInstallationFilePath());
-                string fileDir = Path.GetDirectoryName(filePath);
                 
                 if (!IsInsideFolder(folder, filePath))
                 {
@@ -143,10 +142,8 @@ namespace MCP.Common.Contracts.Manifest
         public long ComputeTotalSizeInBytes(Predicate<ManifestFile> includeFilter = null)
         {
             long sumSize = 0;
-            long numFiles = 0;
             foreach(var file in Files)
             {
-                numFiles++;
                 bool include = true;
                 if (includeFilter != null)
                 {

@@ -50,9 +50,9 @@ namespace MCP.Common.Contracts.Manifest
             DownloadUrls = new List<SignedUrl>();
             // Every download element is read, so URLs from several download blocks end up in one
             // list in document order.
-            foreach (var filesElement in element?.Elements(Manifest.NS + "download"))
+            foreach (var downloadElement in element?.Elements(Manifest.NS + "download"))
             {
-                foreach (var urlElement in filesElement.Elements(Manifest.NS + "signed-url"))
+                foreach (var urlElement in downloadElement.Elements(Manifest.NS + "signed-url"))
                 {
                     DownloadUrls.Add(new SignedUrl(urlElement));
                 }

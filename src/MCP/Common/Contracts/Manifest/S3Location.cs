@@ -17,8 +17,8 @@ namespace MCP.Common.Contracts.Manifest
 
         public S3Location(XElement element)
         {
-            Bucket = element?.Attribute(("bucket"))?.Value;
-            Key = element?.Attribute(("key"))?.Value;
+            Bucket = element?.Attribute("bucket")?.Value;
+            Key = element?.Attribute("key")?.Value;
         }
 
         [XmlAttribute("bucket")]

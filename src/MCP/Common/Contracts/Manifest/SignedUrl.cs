@@ -18,9 +18,9 @@ namespace MCP.Common.Contracts.Manifest
 
         public SignedUrl(XElement element)
         {
-            Source = element?.Attribute(("source"))?.Value;
-            Url = element?.Attribute(("url"))?.Value;
-            string expiryTime = element?.Attribute(("expires"))?.Value;
+            Source = element?.Attribute("source")?.Value;
+            Url = element?.Attribute("url")?.Value;
+            string expiryTime = element?.Attribute("expires")?.Value;
             if (expiryTime != null)
             {
                 // Any xs:dateTime is taken, the Z form of the service and the offset form that

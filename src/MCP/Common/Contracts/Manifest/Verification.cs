@@ -17,9 +17,9 @@ namespace MCP.Common.Contracts.Manifest
 
         public Verification(XElement element)
         {
-            Method = element?.Attribute(("method"))?.Value;
-            Algorithm = element?.Attribute(("alg"))?.Value;
-            Data = element?.Attribute(("data"))?.Value;
+            Method = element?.Attribute("method")?.Value;
+            Algorithm = element?.Attribute("alg")?.Value;
+            Data = element?.Attribute("data")?.Value;
         }
 
         [XmlAttribute("method")]
