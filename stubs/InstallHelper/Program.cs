@@ -7,6 +7,7 @@
 using System;
 using System.IO;
 using Amazon.MCP.Common.CommandLineParser;
+using Amazon.MCP.Common.IPC;
 using Amazon.MCP.Common.Messages;
 using CommandLine;
 using Curse.Tools.IPC;
@@ -25,7 +26,7 @@ namespace InstallHelper
 
             using (var ipc = new BufferedIPC(IPCType.Client, arg.IpcPipeName))
             {
-                if (!ipc.Wait(15000))
+                if (!ipc.Wait(InstallHelperIpcController.WAIT_TIMEOUT_MS))
                 {
                     return 2;
                 }

@@ -10,12 +10,12 @@ namespace Amazon.MCP.Common.Utilities
 
     public class ShortcutGenerator : IShortcutGenerator
     {
-        private readonly IShortcutDriver _shortcutGenerator;
+        private readonly IShortcutDriver _shortcutDriver;
         private readonly IOSDriver _osdriver;
 
         public ShortcutGenerator(IShortcutDriver shortcutDriver, IOSDriver osdriver)
         {
-            _shortcutGenerator = shortcutDriver;
+            _shortcutDriver = shortcutDriver;
             _osdriver = osdriver;
         }
 
@@ -24,13 +24,13 @@ namespace Amazon.MCP.Common.Utilities
             // A null arguments value throws NullReferenceException here, before the driver is
             // called.
             string argsString = arguments.ArgsString;
-            return _shortcutGenerator.CreateShortcut(location, shortcutBaseName, _osdriver.AppLocation, description, argsString, iconLocation, iconOffset);
+            return _shortcutDriver.CreateShortcut(location, shortcutBaseName, _osdriver.AppLocation, description, argsString, iconLocation, iconOffset);
         }
 
         public void RemoveShortcut(string shortcutPath)
         {
             // The path goes to the driver unchanged, with no check made here.
-            _shortcutGenerator.RemoveShortcut(shortcutPath);
+            _shortcutDriver.RemoveShortcut(shortcutPath);
         }
     }
 }

@@ -66,9 +66,9 @@ namespace Amazon.MCP.Plugin.Logger
             IAmazonLogs amazonLogs = null;
             // The suffix keeps developer logs and dumps apart from the folders used by the
             // uploading configuration.
-            string tempDirDevSufflxFragment = _devMode ? "_NoUpload" : "";
-            var logDir = Path.Combine(_osDriver.CurseLogDirectory, $"Fuel_TrimLogs{tempDirDevSufflxFragment}");
-            var dumpDir = Path.Combine(_osDriver.AppDataPathFull, $@"Dumps{tempDirDevSufflxFragment}");
+            string tempDirDevSuffixFragment = _devMode ? "_NoUpload" : "";
+            var logDir = Path.Combine(_osDriver.CurseLogDirectory, $"Fuel_TrimLogs{tempDirDevSuffixFragment}");
+            var dumpDir = Path.Combine(_osDriver.AppDataPathFull, $@"Dumps{tempDirDevSuffixFragment}");
 
             if (!Directory.Exists(logDir))
             {

@@ -8,7 +8,7 @@ namespace Amazon.MCP.Common.Logging.Uploaders
         public CrashReportUploader(
             HttpClient httpClient,
             IAppInfo appInfo,
-            INetworkDetector detector) : base(httpClient, appInfo, detector, "CrashReport", "crash")
+            INetworkDetector detector) : base(httpClient, appInfo, detector, ContentTypeCrashReport, "crash")
         {
         }
     }

@@ -9,7 +9,7 @@ namespace Amazon.MCP.Common.Logging.Uploaders
             HttpClient httpClient,
             IAppInfo appInfo,
             INetworkDetector detector) :
-            base(httpClient, appInfo, detector, "KindleLogFormat-1.0", "metrics")
+            base(httpClient, appInfo, detector, ContentTypeKindleLogFormat10, "metrics")
         {
         }
     }

@@ -8,7 +8,7 @@ namespace Amazon.MCP.Common.Logging.Uploaders
         public LogUploader(
             HttpClient httpClient,
             IAppInfo appInfo,
-            INetworkDetector detector) : base(httpClient, appInfo, detector, "Logs", "log")
+            INetworkDetector detector) : base(httpClient, appInfo, detector, ContentTypeUserLogs, "log")
         {
         }
     }
