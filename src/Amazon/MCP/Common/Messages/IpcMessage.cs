@@ -107,10 +107,7 @@ namespace Amazon.MCP.Common.Messages
 			try
 			{
 				this.ReflectedType = string.Format("{0}, {1}", this.GetType().FullName, this.GetType().Assembly.GetName().Name);
-				char[] d = this.JsonData.ToCharArray();
-				byte[] bytes = new byte[Encoding.UTF8.GetByteCount(d)];
-				Encoding.UTF8.GetBytes(d, 0, d.Length).CopyTo(bytes, 0);
-				return bytes;
+				return Encoding.UTF8.GetBytes(this.JsonData);
 			}
 			catch (Exception e)
 			{
